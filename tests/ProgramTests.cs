@@ -1,0 +1,66 @@
+using System;
+using System.IO;
+using System.Reflection;
+using SixLabors.ImageSharp;
+using SixLabors.ImageSharp.PixelFormats;
+using Xunit;
+
+// The programs share the process's console, environment and working folder.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    public class ProgramTests : IDisposable
+    {
+        readonly string folder = Directory.CreateTempSubdirectory().FullName;
+        readonly string workingFolder = Directory.GetCurrentDirectory();
+
+        public ProgramTests()
+        {
+            Directory.SetCurrentDirectory(folder);
+        }
+
+        public void Dispose()
+        {
+            Directory.SetCurrentDirectory(workingFolder);
+            Directory.Delete(folder, true);
+        }
+
+        // Runs the program's entry point with the install folder at installPath and returns what it printed.
+        static string Run(string program, string installPath)
+        {
+            Environment.SetEnvironmentVariable("SDK_INSTALL_PATH", installPath);
+            var console = Console.Out;
+            var output = new StringWriter();
+            Console.SetOut(output);
+            try
+            {
+                Assembly.Load(program).EntryPoint.Invoke(null, new object[] { new string[0] });
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            return output.ToString();
+        }
+
+        [Fact]
+        public void PixelFormatConversionDemosaicsTheTutorialImage()
+        {
+            // Two cells of G B over R G.
+            Directory.CreateDirectory(Path.Combine("install", "Tutorial"));
+            byte[] bayer = { 10, 20, 100, 200, 30, 50, 60, 120 };
+            using (var file = Image.LoadPixelData<L8>(bayer, 4, 2))
+                file.SaveAsBmp(Path.Combine("install", "Tutorial", "FruitBowlBayer.bmp"));
+
+            Run("PixelFormatConversion", "install");
+
+            Assert.True(File.Exists("FruitBowlBayerGB8.bmp"));
+            using (var rgb = Image.Load<Rgb24>("FruitBowlRGB8.bmp"))
+            {
+                Assert.Equal(new Rgb24(30, 30, 20), rgb[1, 1]);
+                Assert.Equal(new Rgb24(60, 110, 200), rgb[2, 0]);
+            }
+        }
+    }
+}
