@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using SixLabors.ImageSharp;
 using SixLabors.ImageSharp.PixelFormats;
 using Xunit;
@@ -42,6 +44,43 @@ namespace Tests
                 Console.SetOut(console);
             }
             return output.ToString();
+        }
+
+        // An install folder holding these transport layers.
+        static string Install(params string[] transportLayers)
+        {
+            Directory.CreateDirectory("install");
+            foreach (string name in transportLayers)
+                File.WriteAllBytes(Path.Combine("install", name), new byte[0]);
+            return "install";
+        }
+
+        [Fact]
+        public void SimpleStreamingGen2PrintsTenImagesWithRisingTimestamps()
+        {
+            var images = Regex.Matches(Run("SimpleStreamingGen2", Install("Camera.cti")), @"Acquired image: (\d+) \| Timestamp: (\d+)");
+
+            Assert.Equal(Enumerable.Range(0, 10), images.Select(m => int.Parse(m.Groups[1].Value)));
+            var timestamps = images.Select(m => long.Parse(m.Groups[2].Value)).ToList();
+            Assert.Equal(timestamps.Order(), timestamps.Distinct());
+        }
+
+        [Fact]
+        public void MultistreamPrintsTenImagesOfTheMockDevice()
+        {
+            var images = Regex.Matches(Run("Multistream", Install("Camera.cti", "CVMockTL.cti")), @"Image #(\d+), .*FrameID: (\d+), Width: 640, Height: 480, SizeFilled: 307200,");
+
+            Assert.Equal(Enumerable.Range(0, 10), images.Select(m => int.Parse(m.Groups[1].Value)));
+            var frameIds = images.Select(m => long.Parse(m.Groups[2].Value)).ToList();
+            Assert.Equal(frameIds.Order(), frameIds.Distinct());
+        }
+
+        [Theory]
+        [InlineData(new string[0], "No devices found.")]
+        [InlineData(new[] { "Camera.cti" }, "Could not find CVMockTL.")]
+        public void MultistreamSaysWhenTheMockIsMissing(string[] transportLayers, string message)
+        {
+            Assert.Equal(message, Run("Multistream", Install(transportLayers)).Trim());
         }
 
         [Fact]

@@ -40,6 +40,10 @@ namespace Stemmer.Cvb
         // Row by row, the planes of each pixel side by side.
         internal byte[] Data { get; }
 
+        public long RawTimestamp { get; internal set; }
+
+        internal long FrameId { get; set; }
+
         // Reads any BMP as one 8-bit plane (Mono8).
         public static Image FromFile(string fileName)
         {
@@ -72,6 +76,14 @@ namespace Stemmer.Cvb
         }
 
         public void Dispose()
+        {
+        }
+    }
+
+    public class MultiPartImage : Image
+    {
+        internal MultiPartImage(Size size)
+            : base(size, 1)
         {
         }
     }
