@@ -66,6 +66,14 @@ namespace Tests
         }
 
         [Fact]
+        public void MultipartPrintsTenCompositesWithTheirParts()
+        {
+            var composites = Regex.Matches(Run("Multipart", Install("Camera.cti")), @"Acquired composite: (\d+) with purpose: Image\nPart of composite is of type Stemmer.Cvb.MultiPartImage\n");
+
+            Assert.Equal(Enumerable.Range(0, 10), composites.Select(m => int.Parse(m.Groups[1].Value)));
+        }
+
+        [Fact]
         public void MultistreamPrintsTenImagesOfTheMockDevice()
         {
             var images = Regex.Matches(Run("Multistream", Install("Camera.cti", "CVMockTL.cti")), @"Image #(\d+), .*FrameID: (\d+), Width: 640, Height: 480, SizeFilled: 307200,");

@@ -131,4 +131,13 @@ namespace Stemmer.Cvb.Driver
             return NextFrame(out status);
         }
     }
+
+    public class CompositeStream : StreamBase
+    {
+        public Composite Wait(out WaitStatus status)
+        {
+            var frame = NextFrame(out status);
+            return frame == null ? null : new Composite(frame);
+        }
+    }
 }

@@ -29,6 +29,11 @@ namespace Stemmer.Cvb.GenApi
             });
         }
 
+        public static NodeMapDictionary FromComposite(Composite composite)
+        {
+            return FromImage(composite.Image);
+        }
+
         public void Dispose()
         {
         }

@@ -1,5 +1,7 @@
 // Stand-in for the acquisition SDK's image side: images, pixel formats, their conversion and the install folder.
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using SixLabors.ImageSharp;
 using SixLabors.ImageSharp.Formats.Bmp;
 using SixLabors.ImageSharp.PixelFormats;
@@ -24,7 +26,11 @@ namespace Stemmer.Cvb
         }
     }
 
-    public class Image : IDisposable
+    public interface INativeHandle
+    {
+    }
+
+    public class Image : INativeHandle, IDisposable
     {
         internal Image(Size size, int planes)
         {
@@ -84,6 +90,38 @@ namespace Stemmer.Cvb
     {
         internal MultiPartImage(Size size)
             : base(size, 1)
+        {
+        }
+    }
+
+    public enum CompositePurpose
+    {
+        Image
+    }
+
+    // The stand-in camera's composite: its frame as one image part.
+    public class Composite : IEnumerable<INativeHandle>, IDisposable
+    {
+        internal Composite(Image image)
+        {
+            Image = image;
+        }
+
+        internal Image Image { get; }
+
+        public CompositePurpose Purpose => CompositePurpose.Image;
+
+        public IEnumerator<INativeHandle> GetEnumerator()
+        {
+            yield return Image;
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
+        }
+
+        public void Dispose()
         {
         }
     }
