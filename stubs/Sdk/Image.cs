@@ -1,4 +1,4 @@
-// Stand-in for the acquisition SDK's image side: images, pixel formats, their conversion and the install folder.
+// Stand-in for the acquisition SDK's image side: images, composites, pixel formats, their conversion and the install folder.
 using System;
 using System.Collections;
 using System.Collections.Generic;
