@@ -109,9 +109,12 @@ namespace Stemmer.Cvb.Driver
 
         protected MultiPartImage NextFrame(out WaitStatus status)
         {
-            status = clock == null ? WaitStatus.Timeout : WaitStatus.Ok;
             if (clock == null)
+            {
+                status = WaitStatus.Timeout;
                 return null;
+            }
+            status = WaitStatus.Ok;
             return new MultiPartImage(new Size(640, 480)) { RawTimestamp = clock.ElapsedTicks, FrameId = frameId++ };
         }
     }
