@@ -55,14 +55,20 @@ namespace Tests
             return "install";
         }
 
+        // The images are numbered 0 to 9 and their second value rises strictly.
+        static void AssertTenImagesRising(MatchCollection images)
+        {
+            Assert.Equal(Enumerable.Range(0, 10), images.Select(m => int.Parse(m.Groups[1].Value)));
+            var values = images.Select(m => long.Parse(m.Groups[2].Value)).ToList();
+            Assert.Equal(values.Order(), values.Distinct());
+        }
+
         [Fact]
         public void SimpleStreamingGen2PrintsTenImagesWithRisingTimestamps()
         {
             var images = Regex.Matches(Run("SimpleStreamingGen2", Install("Camera.cti")), @"Acquired image: (\d+) \| Timestamp: (\d+)");
 
-            Assert.Equal(Enumerable.Range(0, 10), images.Select(m => int.Parse(m.Groups[1].Value)));
-            var timestamps = images.Select(m => long.Parse(m.Groups[2].Value)).ToList();
-            Assert.Equal(timestamps.Order(), timestamps.Distinct());
+            AssertTenImagesRising(images);
         }
 
         [Fact]
@@ -78,9 +84,7 @@ namespace Tests
         {
             var images = Regex.Matches(Run("Multistream", Install("Camera.cti", "CVMockTL.cti")), @"Image #(\d+), .*FrameID: (\d+), Width: 640, Height: 480, SizeFilled: 307200,");
 
-            Assert.Equal(Enumerable.Range(0, 10), images.Select(m => int.Parse(m.Groups[1].Value)));
-            var frameIds = images.Select(m => long.Parse(m.Groups[2].Value)).ToList();
-            Assert.Equal(frameIds.Order(), frameIds.Distinct());
+            AssertTenImagesRising(images);
         }
 
         [Theory]
