@@ -22,13 +22,17 @@ namespace SimpleStreamingGen2
                     //Use grab loop
                     Stream stream = device.Stream;
                     stream.Start(); // Start acquisition
-                    // Exactly ten images are taken, numbered 0 to 9.
+                    // Ten waits are made, numbered 0 to 9; a failed one gives no image.
                     for (int i = 0; i < 10; i++)
                     {
-                        // Wait blocks until the next image arrives; the status code is ignored, so
-                        // the image is used without checking whether the wait succeeded.
+                        // Wait blocks until the next image arrives or the wait fails.
                         using (var img = stream.Wait(out var statuscode))
                         {
+                            if (statuscode != WaitStatus.Ok)
+                            {
+                                Console.WriteLine($"Wait for image {i} failed: {statuscode}");
+                                continue;
+                            }
                             Console.WriteLine($"Acquired image: {i} | Timestamp: {img.RawTimestamp}"); // Raw grab timestamp is shown for demonstration purposes only
                         }
                     }

@@ -24,6 +24,11 @@ namespace Multipart
                         WaitStatus waitStatus;
                         using (Composite composite = stream.Wait(out waitStatus))
                         {
+                            if (waitStatus != WaitStatus.Ok)
+                            {
+                                Console.WriteLine($"Wait for composite {i} failed: {waitStatus}");
+                                continue;
+                            }
                             // The node maps carried by this composite are disposed when the block
                             // ends, before the composite itself.
                             using (NodeMapDictionary.FromComposite(composite))
