@@ -13,8 +13,8 @@ namespace PixelFormatConversion
             var imageFromFile = Image.FromFile(fileName);
             // The file's pixels are copied into a fresh BayerGB8 image so the converter sees a
             // known Bayer layout; the file format alone does not carry that pattern.
-            var img = (Image.FromPixelFormat(imageFromFile.Size, bayerGB8), bayerGB8);
-            imageFromFile.CopyTo(img.Item1);
+            var img = (image: Image.FromPixelFormat(imageFromFile.Size, bayerGB8), pixelFormat: bayerGB8);
+            imageFromFile.CopyTo(img.image);
             return img;
         }
 
